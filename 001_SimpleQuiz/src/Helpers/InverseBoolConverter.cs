@@ -1,0 +1,22 @@
+using System;
+using Xamarin.Forms;
+
+namespace SimpleQuiz.Helpers
+{
+    /// <summary>
+    /// Convert needs a non-null bool, since anything else fails the cast. ConvertBack returns its
+    /// value unchanged.
+    /// </summary>
+    public class InverseBoolConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return !(bool) value;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value;
+        }
+    }
+}

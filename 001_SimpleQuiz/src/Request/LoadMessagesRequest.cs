@@ -1,0 +1,16 @@
+namespace SimpleQuiz.Request
+{
+    /// <summary>
+    /// page and limit are always sent, as "0" when left unset.
+    /// </summary>
+    public class LoadMessagesRequest : BaseRequest
+    {
+        public int page { get; set; }
+        public int limit { get; set; }
+
+        public LoadMessagesRequest() : base()
+        {
+            action = "list";
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using Android.App;
+using SimpleQuiz.Droid.Services;
+using SimpleQuiz.Services;
+using System;
+using Android.Media;
+using Android.Net;
+
+namespace SimpleQuiz.Droid.Services
+{
+    public class Audio : IAudio
+    {
+        private MediaPlayer _player;
+        public bool PlayAudio(string url)
+        {
+            try
+            {
+                // The previous clip is stopped before a new player replaces the field.
+                if (_player != null) _player.Stop();
+                var uri = Android.Net.Uri.Parse(url);
+
+                // Any failure in parsing, creating or starting is caught, and false is returned.
+                _player = MediaPlayer.Create(Application.Context, uri);
+                _player.Start();
+                return true;
+            }
+            catch (Exception)
+            {
+
+            }
+            return false;
+        }
+    }
+}
