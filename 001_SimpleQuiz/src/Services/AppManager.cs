@@ -13,12 +13,10 @@ using static SimpleQuiz.Models.Quiz;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using SimpleQuiz.Views;
-using MediaManager;
 
 using static SimpleQuiz.Services.RestService;
 using System.Linq;
 using System.Net.Http;
-using MediaManager.Library;
 using SimpleQuiz.Services;
 
 namespace SimpleQuiz.Services
@@ -519,15 +517,15 @@ namespace SimpleQuiz.Services
             return response ?? new LoadUnreadMessagesResponse();
         }
 
-        public async Task<LoadMessagesResponse> LoadMessages(int page, int resultsPerPage)
+        public async Task<LoadMessagesResponse> LoadMessages(int pageSize, int page = 1)
         {
             LoadMessagesResponse response = null;
             try
             {
                 LoadMessagesRequest request = new LoadMessagesRequest()
                 {
-                    page = 1,
-                    limit = 100
+                    page = page,
+                    limit = pageSize
                 };
 
                 Uri uri = restService.GetUrl("messages.php");

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using SimpleQuiz.Enums;
-using SimpleQuiz.Resources;
 using SimpleQuiz.Services;
 using System;
 using System.Collections.Generic;

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
+using MittenteMessaggio = SimpleQuiz.Models.Messaggio.TipoMittente;
 
 namespace SimpleQuiz.ViewModels
 {

@@ -1,5 +1,5 @@
 using System;
-using SimpleQuiz.Models.Quiz;
+using static SimpleQuiz.Models.Quiz;
 using SimpleQuiz.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

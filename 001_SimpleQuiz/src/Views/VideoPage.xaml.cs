@@ -1,0 +1,23 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SimpleQuiz.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class VideoPage : ContentPage
+    {
+        public VideoPage(string url)
+        {
+            InitializeComponent();
+
+            video.Source = url;
+            navBar.BindingContext = this;
+        }
+
+        private void NavBar_SidebarButtonClicked(object sender, EventArgs e)
+        {
+            Navigation.PopModalAsync(false);
+        }
+    }
+}
