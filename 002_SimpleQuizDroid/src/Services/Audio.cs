@@ -5,6 +5,8 @@ using System;
 using Android.Media;
 using Android.Net;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Audio))]
+
 namespace SimpleQuiz.Droid.Services
 {
     public class Audio : IAudio

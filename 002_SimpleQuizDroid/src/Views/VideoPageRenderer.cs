@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(SimpleQuiz.Views.VideoPage), typeof(SimpleQuiz.Droid.Views.VideoPageRenderer))]
 namespace SimpleQuiz.Droid.Views
 {
     using Android.Content;
