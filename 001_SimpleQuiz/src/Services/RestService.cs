@@ -16,7 +16,8 @@ namespace SimpleQuiz.Services
     public class RestService
     {
         private const string API_KEY = "YOUR_API_KEY";
-        private const string API_ROOT = @"https://www.school-api.example/mobile/ws/";
+        // SIMPLEQUIZ_API_ROOT, when set, points the app at another server (e.g. http://127.0.0.1:5080/mobile/ws/).
+        private static string API_ROOT => Environment.GetEnvironmentVariable("SIMPLEQUIZ_API_ROOT") ?? @"https://www.school-api.example/mobile/ws/";
         private const long MAX_BUFFER = 100000000;
 
         /// <summary>
