@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Android.App;
+using Microsoft.AspNetCore.Builder;
+using SimpleQuiz.Droid;
+using SimpleQuiz.Views;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SimpleQuiz.Tests
+{
+    /// <summary>
+    /// One run of the app as a test drives it: the school server stand-in on a free loopback port
+    /// with the test's data, and MainActivity launched on the Android stand-in with a folder of its
+    /// own for the saved Application.Properties.
+    /// </summary>
+    public sealed class AppRun : IAsyncDisposable
+    {
+        private WebApplication server;
+        private readonly string folder = Directory.CreateTempSubdirectory("simplequiz").FullName;
+
+        public MainActivity Activity { get; private set; }
+
+        public static async Task<AppRun> Start(Action<JsonNode> changeData = null)
+        {
+            var run = new AppRun();
+            var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "school.json")));
+            changeData?.Invoke(data);
+            var file = Path.Combine(run.folder, "school.json");
+            File.WriteAllText(file, data.ToJsonString());
+            run.server = SchoolServer.Create(new[] { "--urls", "http://127.0.0.1:0", "--data", file });
+            await run.server.StartAsync();
+            Environment.SetEnvironmentVariable("SIMPLEQUIZ_API_ROOT", run.server.Urls.First() + "/mobile/ws/");
+            Environment.SetEnvironmentVariable("ANDROID_DATA", Path.Combine(run.folder, "data"));
+            Host.Errors.Clear();
+            run.Launch();
+            return run;
+        }
+
+        /// <summary>
+        /// Starts the app again, as a person does after closing it.
+        /// </summary>
+        public void Launch()
+        {
+            Activity = Host.Launch<MainActivity>();
+        }
+
+        public async Task<AppRun> Login(string user = "mario", string password = "mario2024", string school = "AS001", int lingua = 0)
+        {
+            await Ui(() =>
+            {
+                var model = (ViewModels.HomeViewModel)Page<HomePage>().BindingContext;
+                model.LoginUsername = user;
+                model.LoginPassword = password;
+                model.LoginScuola = school;
+                model.LoginLingua = lingua;
+                model.LoginCommand.Execute(null);
+            });
+            await Until(() => Detail() is DashboardPage);
+            return this;
+        }
+
+        public async ValueTask DisposeAsync()
+        {
+            await server.StopAsync();
+            await server.DisposeAsync();
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>
+        /// The page on screen, modal or main.
+        /// </summary>
+        public Page Top => Activity.CurrentPage;
+
+        /// <summary>
+        /// The page shown in MainPage's Detail.
+        /// </summary>
+        public Page Detail() => ((NavigationPage)MainPage.Instance.Detail).CurrentPage;
+
+        public IReadOnlyList<string> Alerts => Activity.Alerts;
+
+        public T Page<T>() where T : Page => (T)(Top is T ? Top : Find<T>(Top));
+
+        public static Task Ui(Action action) => Host.Run(() => { action(); return Task.CompletedTask; });
+
+        public static Task<T> Ui<T>(Func<T> func) => Host.Run(() => Task.FromResult(func()));
+
+        /// <summary>
+        /// Waits on the main thread until the app shows what is asked.
+        /// </summary>
+        public static async Task Until(Func<bool> condition, string what = null)
+        {
+            for (int i = 0; i < 1500; i++)
+            {
+                if (await Ui(condition))
+                    return;
+                await Task.Delay(20);
+            }
+            Assert.Fail("never came: " + (what ?? "condition"));
+        }
+
+        public static T Find<T>(Element root, Func<T, bool> match = null) where T : Element
+        {
+            return All<T>(root).FirstOrDefault(x => match == null || match(x));
+        }
+
+        public static IEnumerable<T> All<T>(Element root) where T : Element
+        {
+            if (root is T t)
+                yield return t;
+            foreach (var child in ((IElementController)root).LogicalChildren)
+                foreach (var x in All<T>(child))
+                    yield return x;
+        }
+
+        public static Button Button(Element root, string text) => Find<Button>(root, b => b.Text == text);
+
+        /// <summary>
+        /// The view that a renderer would make for an item of a CollectionView.
+        /// </summary>
+        public static View ItemView(ItemsView items, object item)
+        {
+            var view = (View)items.ItemTemplate.CreateContent();
+            view.BindingContext = item;
+            return view;
+        }
+    }
+}
