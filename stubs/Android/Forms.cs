@@ -92,6 +92,33 @@ namespace Xamarin.Forms
             }
         }
 
+        /// <summary>
+        /// The app's own files (UriImageSource keeps its cache there), in the data folder.
+        /// </summary>
+        private class AppStorage : IIsolatedStorageFile
+        {
+            private static string Full(string path) => Path.Combine(DataFolder, path);
+
+            public Task CreateDirectoryAsync(string path)
+            {
+                Directory.CreateDirectory(Full(path));
+                return Task.CompletedTask;
+            }
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            {
+                return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+            }
+        }
+
         private class MainThreadTicker : Ticker
         {
             private Timer timer;
@@ -198,7 +225,7 @@ namespace Xamarin.Forms
 
             public IIsolatedStorageFile GetUserStoreForApplication()
             {
-                throw new NotSupportedException();
+                return new AppStorage();
             }
 
             public void OpenUriAction(Uri uri)

@@ -185,7 +185,7 @@ namespace Xamarin.Forms.Platform.Android
             Hide(Top);
             modals.Add(page);
             Show(page);
-            return Task.CompletedTask;
+            return Finished(page, animated);
         }
 
         public Task<Page> PopModalAsync()
@@ -199,7 +199,20 @@ namespace Xamarin.Forms.Platform.Android
             Hide(page);
             modals.Remove(page);
             Show(Top);
-            return Task.FromResult(page);
+            return Finished(page, animated);
+        }
+
+        /// <summary>
+        /// As on Android, an animated change finishes on a later turn of the main thread, once its
+        /// animation has run; one without animation finishes at once.
+        /// </summary>
+        private static Task<Page> Finished(Page page, bool animated)
+        {
+            if (!animated)
+                return Task.FromResult(page);
+            var finished = new TaskCompletionSource<Page>();
+            Host.Post(() => finished.SetResult(page));
+            return finished.Task;
         }
 
         // As on Android, only a NavigationPage has a navigation stack.

@@ -66,6 +66,60 @@ namespace SimpleQuiz.Tests
             return this;
         }
 
+        /// <summary>
+        /// Dashboard, "Nuova scheda", then a tap on the option with that title.
+        /// </summary>
+        public async Task NewSheet(string option)
+        {
+            await Ui(() => Button(Detail(), "Nuova scheda").SendClicked());
+            await Until(() => Top is NewQuizPage);
+            await Ui(() =>
+            {
+                var list = Find<CollectionView>(Top);
+                var item = ((List<ViewModels.NewQuizViewModel.QuizOptions>)list.ItemsSource).SelectMany(g => g).Single(o => o.Item.Title == option);
+                var view = ItemView(list, item);
+                ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
+            });
+        }
+
+        /// <summary>
+        /// Waits for the sheet on screen and gives its view model.
+        /// </summary>
+        public async Task<ViewModels.QuizViewModel> Sheet(bool readOnly = false)
+        {
+            await Until(() => Top is SchedaPage && QuizPage.Instance?.BindingContext is ViewModels.QuizViewModel m
+                && m.Quiz.quesiti.Count > 0 && m.Quiz.IsReadOnly == readOnly, "the quiz sheet");
+            return await Ui(() => (ViewModels.QuizViewModel)QuizPage.Instance.BindingContext);
+        }
+
+        /// <summary>
+        /// Gives each question of the sheet on screen an answer, opens the summary from the sheet
+        /// menu, presses CONFERMA and waits for the graded sheet.
+        /// </summary>
+        public async Task<ViewModels.RiepilogoSchedaViewModel> Save(Func<Models.Quiz.QuizQuesito, string> answer)
+        {
+            var sheet = await Sheet();
+            await Ui(() =>
+            {
+                for (int i = 0; i < sheet.Quiz.quesiti.Count; i++)
+                    sheet.Quiz.risposte[i] = answer(sheet.Quiz.quesiti[i]);
+                SheetMenu("Riepilogo");
+            });
+            await Until(() => Top is RiepilogoSchedaPage);
+            await Ui(() => Button(Top, "CONFERMA").SendClicked());
+            await Until(() => ((ViewModels.RiepilogoSchedaViewModel)Top.BindingContext).SummaryVisible, "the graded sheet");
+            return await Ui(() => (ViewModels.RiepilogoSchedaViewModel)Top.BindingContext);
+        }
+
+        /// <summary>
+        /// Chooses an entry of the sheet's own menu.
+        /// </summary>
+        public static void SheetMenu(string text)
+        {
+            var menu = Find<ListView>(SchedaPage.Instance.Flyout);
+            menu.SelectedItem = ((IEnumerable<Models.MenuLink>)menu.ItemsSource).Single(m => m.Text == text);
+        }
+
         public async ValueTask DisposeAsync()
         {
             await server.StopAsync();
