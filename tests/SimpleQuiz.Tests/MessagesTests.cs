@@ -15,7 +15,7 @@ namespace SimpleQuiz.Tests
         {
             await using var run = await AppRun.Start();
             await run.Login();
-            await Ui(() => Button(run.Detail(), "Messaggi").SendClicked());
+            await Ui(() => Find<Button>(run.Detail(), b => b.Text.StartsWith("Messaggi")).SendClicked());
             await Until(() => run.Top is MessagesPage && ((MessagesViewModel)run.Top.BindingContext).Items.Count == 1);
             var messages = await Ui(() => (MessagesViewModel)run.Top.BindingContext);
             await Ui(() =>
