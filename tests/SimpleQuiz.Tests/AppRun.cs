@@ -124,6 +124,7 @@ namespace SimpleQuiz.Tests
         {
             await server.StopAsync();
             await server.DisposeAsync();
+            Directory.Delete(folder, true);
             Assert.Empty(Host.Errors);
         }
 
