@@ -120,7 +120,7 @@ namespace SimpleQuiz.Tests
             await Android.App.Host.Run(() => Services.AppManager.Instance.SetMessageUnread(1, true));
             await Until(() => Button(run.Detail(), "Messaggi") != null, "unread count polled again");
             await Ui(() => Button(run.Detail(), "Schede svolte").SendClicked());
-            await Until(() => run.Top is SchedePage);
+            await Until(() => run.Top is SchedePage && !((SchedeViewModel)run.Top.BindingContext).IsBusy);
             await Ui(() => run.Top.Navigation.PopModalAsync());
             await Ui(() => Button(run.Detail(), "Statistiche").SendClicked());
             await Until(() => run.Top is StatisticsPage);

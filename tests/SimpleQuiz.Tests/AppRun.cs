@@ -120,6 +120,11 @@ namespace SimpleQuiz.Tests
             menu.SelectedItem = ((IEnumerable<Models.MenuLink>)menu.ItemsSource).Single(m => m.Text == text);
         }
 
+        /// <summary>
+        /// The school's server can no longer be reached.
+        /// </summary>
+        public Task ServerDown() => server.StopAsync();
+
         public async ValueTask DisposeAsync()
         {
             await server.StopAsync();

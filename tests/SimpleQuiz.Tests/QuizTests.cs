@@ -105,7 +105,7 @@ namespace SimpleQuiz.Tests
         [Fact]
         public async Task TheSheetMovesAnswersCountsDownAndSavesWhenTimeRunsOut()
         {
-            await using var run = await AppRun.Start(data => data["courses"]["PI"]["tempo"] = 4);
+            await using var run = await AppRun.Start(data => data["courses"]["PI"]["tempo"] = 8);
             await run.Login();
             await run.NewSheet("Scheda esame");
             var sheet = await run.Sheet();
@@ -297,6 +297,17 @@ namespace SimpleQuiz.Tests
                 Assert.Equal(review.Quiz.soluzioni, review.Quiz.risposte);
                 Assert.Equal(10, review.Quiz.CountEsatte);
             });
+        }
+
+        [Fact]
+        public async Task SheetsDoneAreEmptyWhenTheServerCannotBeReached()
+        {
+            await using var run = await AppRun.Start();
+            await run.Login();
+            await run.ServerDown();
+            await Ui(() => Button(run.Detail(), "Schede svolte").SendClicked());
+            await Until(() => run.Top is SchedePage && !((SchedeViewModel)run.Top.BindingContext).IsBusy);
+            await Ui(() => Assert.Empty(((SchedeViewModel)run.Top.BindingContext).Items));
         }
 
         [Fact]

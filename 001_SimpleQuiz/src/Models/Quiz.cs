@@ -361,7 +361,8 @@ namespace SimpleQuiz.Models
 
             /// <summary>
             /// Builds a new two-bar chart on every read. Bar colours reuse the display colours as
-            /// #RRGGBB strings, the form SKColor.Parse accepts.
+            /// #RRGGBB strings, the form SKColor.Parse accepts; a topic with no answers has
+            /// Color.Default, which has no such form, and its bars no colour.
             /// </summary>
             public Microcharts.Chart Chart
             {
@@ -373,13 +374,13 @@ namespace SimpleQuiz.Models
                         {
                             Label = "Completamento",
                             ValueLabel = Completamento.ToString()+ "%",
-                            Color = SkiaSharp.SKColor.Parse(DisplayColorCompletamento.ToHexString())
+                            Color = DisplayColorCompletamento.IsDefault ? SkiaSharp.SKColor.Empty : SkiaSharp.SKColor.Parse(DisplayColorCompletamento.ToHexString())
                         },
                         new Microcharts.ChartEntry(Comprensione)
                         {
                             Label = "Comprensione",
                             ValueLabel = Comprensione.ToString()+ "%",
-                            Color = SkiaSharp.SKColor.Parse(DisplayColorComprensione.ToHexString())
+                            Color = DisplayColorComprensione.IsDefault ? SkiaSharp.SKColor.Empty : SkiaSharp.SKColor.Parse(DisplayColorComprensione.ToHexString())
                         }
                     };
                     var chart = new Microcharts.BarChart

@@ -232,6 +232,7 @@ namespace SimpleQuiz.Services
                             try
                             {
                                 this.allievo = JsonConvert.DeserializeObject<Allievo>(response.message);
+                                this.lingua = lingua;
                                 Application.Current.Properties["Username"] = username;
                                 Application.Current.Properties["Password"] = password;
                                 Application.Current.Properties["Scuola"] = codiceScuola;

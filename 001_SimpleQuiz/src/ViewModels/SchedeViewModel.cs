@@ -42,9 +42,9 @@ namespace SimpleQuiz.ViewModels
                 // ConfigureAwait(true) keeps the rest of the work on the UI context, where Items
                 // is bound.
                 var response = await AppManager.Instance.CaricaSchede().ConfigureAwait(true);
-                // A null response leaves an empty list, so the screen is cleared instead of
-                // keeping old items.
-                if (response != null)
+                // A failed load, with no results, leaves an empty list, so the screen is cleared
+                // instead of keeping old items.
+                if (response?.results != null)
                     quizzes.AddRange(response.results);
 
                 Items = quizzes;

@@ -33,11 +33,11 @@ namespace SimpleQuiz.Views
 					string username = (string)properties["Username"];
 					string password = (string)properties["Password"];
 					string scuola = (string)properties["Scuola"];
-					// A null stored language falls back to the first entry.
-					int lingua = properties["Lingua"] == null ? 0 : (int)properties["Lingua"];
-					// Clamps the saved index into the picker's range: a stored 5 with three
-					// languages becomes 2. With no languages it comes out as -1, which leaves the
-					// picker unselected.
+					// A null stored language falls back to the first entry. The saved value is the
+					// LanguageEnum value (0, 3, 7), and the picker lists the members in order.
+					int lingua = properties["Lingua"] == null ? 0 : Array.IndexOf(Enum.GetValues(typeof(Enums.LanguageEnum)), (Enums.LanguageEnum)(int)properties["Lingua"]);
+					// Clamps the index into the picker's range: an unknown value (-1) becomes 0.
+					// With no languages it comes out as -1, which leaves the picker unselected.
 					lingua = Math.Min(Math.Max(0, lingua), viewModel.LoginLingue.Count - 1);
                     // Sign-in starts only with both a user name and a password; the school code
                     // may still be empty.
