@@ -144,6 +144,11 @@ namespace SimpleQuiz.Tests
             await run.Sheet();
             await Ui(() => SheetMenu("Torna indietro"));
             await Until(() => run.Top is MainPage);
+
+            // The summary opened again after time ran out saves nothing more.
+            await Ui(() => Button(run.Detail(), "Schede svolte").SendClicked());
+            await Until(() => run.Top is SchedePage && !((SchedeViewModel)run.Top.BindingContext).IsBusy);
+            await Ui(() => Assert.Single(((SchedeViewModel)run.Top.BindingContext).Items));
         }
 
         [Fact]

@@ -41,9 +41,10 @@ namespace SimpleQuiz.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            if (timeExpired)
+            if (timeExpired && viewModel.ButtonSaveVisible)
             {
-                // Saves without the user confirming, because time has expired.
+                // Saves without the user confirming, because time has expired; a sheet already
+                // saved is not saved again.
                 viewModel.SaveCommand.Execute(null);
             }
         }
