@@ -83,6 +83,30 @@ namespace SimpleQuiz.Tests
         }
 
         /// <summary>
+        /// "Argomenti specifici", then a sheet of the topic at that place in the list.
+        /// </summary>
+        public async Task TopicSheet(int topic)
+        {
+            await NewSheet("Argomenti specifici");
+            await Until(() => Top is ArgomentiPage && ((ViewModels.ArgomentiViewModel)Top.BindingContext).Items.Count == 3);
+            await Ui(() =>
+            {
+                ((ViewModels.ArgomentiViewModel)Top.BindingContext).Items[topic].IsSelected = true;
+                Find<ImageButton>(Top).SendClicked();
+            });
+        }
+
+        /// <summary>
+        /// From the saved sheet's summary back to the dashboard, where a tap opens the entry.
+        /// </summary>
+        public Task Dashboard(string entry) => Ui(() =>
+        {
+            Top.Navigation.PopModalAsync();
+            SheetMenu("Torna indietro");
+            Button(Detail(), entry).SendClicked();
+        });
+
+        /// <summary>
         /// Waits for the sheet on screen and gives its view model.
         /// </summary>
         public async Task<ViewModels.QuizViewModel> Sheet(bool readOnly = false)

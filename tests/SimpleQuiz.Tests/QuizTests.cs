@@ -210,13 +210,7 @@ namespace SimpleQuiz.Tests
         {
             await using var run = await AppRun.Start();
             await run.Login();
-            await run.NewSheet("Argomenti specifici");
-            await Until(() => run.Top is ArgomentiPage && ((ArgomentiViewModel)run.Top.BindingContext).Items.Count == 3);
-            await Ui(() =>
-            {
-                ((ArgomentiViewModel)run.Top.BindingContext).Items[0].IsSelected = true;
-                Find<ImageButton>(run.Top).SendClicked();
-            });
+            await run.TopicSheet(0);
             int n = 0;
             await run.Save(q => n++ == 0 ? q.Risposta : Wrong(q));
             var review = await Ui(() => { run.Top.Navigation.PopModalAsync(); return (QuizViewModel)QuizPage.Instance.BindingContext; });
@@ -240,13 +234,7 @@ namespace SimpleQuiz.Tests
         {
             await using var run = await AppRun.Start();
             await run.Login();
-            await run.NewSheet("Argomenti specifici");
-            await Until(() => run.Top is ArgomentiPage && ((ArgomentiViewModel)run.Top.BindingContext).Items.Count == 3);
-            await Ui(() =>
-            {
-                ((ArgomentiViewModel)run.Top.BindingContext).Items[0].IsSelected = true;
-                Find<ImageButton>(run.Top).SendClicked();
-            });
+            await run.TopicSheet(0);
             await run.Save(Wrong);
             await Ui(() => { run.Top.Navigation.PopModalAsync(); Button(QuizPage.Instance, "SPIEGAZIONE").SendClicked(); });
             await Until(() => run.Top is LezionePage);
@@ -285,7 +273,7 @@ namespace SimpleQuiz.Tests
             await Ui(() => { run.Top.Navigation.PopModalAsync(); SheetMenu("Torna indietro"); });
             await run.NewSheet("Scheda esame");
             await run.Save(Wrong);
-            await Ui(() => { run.Top.Navigation.PopModalAsync(); SheetMenu("Torna indietro"); Button(run.Detail(), "Schede svolte").SendClicked(); });
+            await run.Dashboard("Schede svolte");
             await Until(() => run.Top is SchedePage && ((SchedeViewModel)run.Top.BindingContext).Items.Count == 2);
             await Ui(() =>
             {
@@ -322,7 +310,7 @@ namespace SimpleQuiz.Tests
             await run.Login();
             await run.NewSheet("Scheda esame");
             await run.Save(Wrong);
-            await Ui(() => { run.Top.Navigation.PopModalAsync(); SheetMenu("Torna indietro"); Button(run.Detail(), "Statistiche").SendClicked(); });
+            await run.Dashboard("Statistiche");
             await Until(() => run.Top is StatisticsPage && ((StastisticsViewModel)run.Top.BindingContext).Argomenti.Count == 3);
             await Ui(() =>
             {

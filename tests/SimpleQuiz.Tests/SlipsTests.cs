@@ -33,15 +33,9 @@ namespace SimpleQuiz.Tests
         {
             await using var run = await AppRun.Start();
             await run.Login();
-            await run.NewSheet("Argomenti specifici");
-            await Until(() => run.Top is ArgomentiPage && ((ArgomentiViewModel)run.Top.BindingContext).Items.Count == 3);
-            await Ui(() =>
-            {
-                ((ArgomentiViewModel)run.Top.BindingContext).Items[1].IsSelected = true;
-                Find<Xamarin.Forms.ImageButton>(run.Top).SendClicked();
-            });
+            await run.TopicSheet(1);
             await run.Save(q => q.Risposta);
-            await Ui(() => { run.Top.Navigation.PopModalAsync(); SheetMenu("Torna indietro"); Button(run.Detail(), "Statistiche").SendClicked(); });
+            await run.Dashboard("Statistiche");
             await Until(() => run.Top is StatisticsPage && ((StastisticsViewModel)run.Top.BindingContext).Argomenti.Count == 3);
             await Ui(() =>
             {
