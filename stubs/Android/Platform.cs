@@ -70,8 +70,12 @@ namespace Xamarin.Forms.Platform.Android
 
         public AndroidPlatform(Activity activity, Application application)
         {
+            // A new launch replaces the activity that was on screen: its pages go.
             if (current != null)
+            {
                 MessagingCenter.Unsubscribe<Page, AlertArguments>(current, Page.AlertSignalName);
+                current.Hide(current.Top);
+            }
             current = this;
 
             this.activity = activity;
