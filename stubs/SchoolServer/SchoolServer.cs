@@ -1,7 +1,8 @@
 // Stand-in for the school's web service (login.php, quiz.php, messages.php), which can't be had
 // here. It does the real work from its own data file (school.json beside it, or --data): it signs
 // students in, makes quiz sheets from its questions, grades and keeps the saved sheets, counts the
-// statistics and keeps the messages. Registered students, sheets and messages live in memory.
+// statistics and keeps the messages, marking a thread read when it is opened. Registered
+// students, sheets and messages live in memory.
 // The app posts form fields named after its Request classes and reads JSON shaped as its Models.
 using System.Globalization;
 using System.Text.Json;
@@ -65,7 +66,7 @@ public class School
         foreach (var seed in data.messaggi)
             messages.Add(new Message
             {
-                Id = messages.Count + 1, IdAllievo = seed.IdAllievo, IdScuola = data.school.id, Mittente = 1,
+                Id = messages.Count + 1, IdAllievo = seed.IdAllievo, IdScuola = data.school.id, Mittente = 1, IdMessaggio = seed.IdMessaggio,
                 Oggetto = seed.Oggetto, Messaggio = seed.Messaggio, DataInvio = seed.DataInvio, UltimoAggiornamento = seed.DataInvio
             });
     }
@@ -310,7 +311,10 @@ public class School
                     pages = (int)((roots.Count + limit - 1) / limit)
                 });
             case "topic":
-                var thread = mine.Where(m => m.IdMessaggio == form.Long("Id")).OrderBy(m => m.DataInvio).ThenBy(m => m.Id).ToList();
+                // Replies newest first; loading a thread marks the school's messages in it read.
+                var id = form.Long("Id");
+                var thread = mine.Where(m => m.IdMessaggio == id).OrderByDescending(m => m.DataInvio).ThenByDescending(m => m.Id).ToList();
+                mine.Where(m => m.Mittente == 1 && (m.Id == id || m.IdMessaggio == id)).ToList().ForEach(m => m.Letto = 1);
                 return Reply(new { results = thread, total = thread.Count });
             case "unread":
                 var unread = mine.Where(m => m.Mittente == 1 && m.Letto == 0).ToList();

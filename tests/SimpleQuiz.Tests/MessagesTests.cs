@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using SimpleQuiz.ViewModels;
 using SimpleQuiz.Views;
@@ -13,10 +14,18 @@ namespace SimpleQuiz.Tests
         [Fact]
         public async Task ThreadsOpenAndNewMessagesAndRepliesAreSentWithTheirChecks()
         {
-            await using var run = await AppRun.Start();
+            // Besides the welcome (Id 1), the school has replied to it (Id 3) and started a second thread (Id 4).
+            await using var run = await AppRun.Start(data =>
+            {
+                var messaggi = data["messaggi"].AsArray();
+                messaggi.Add(JsonNode.Parse("{\"IdAllievo\": 1, \"IdMessaggio\": 1, \"Messaggio\": \"La prima guida è lunedì.\", \"DataInvio\": \"2026-12-01 10:00:00\"}"));
+                messaggi.Add(JsonNode.Parse("{\"IdAllievo\": 1, \"Oggetto\": \"Orari\", \"Messaggio\": \"A Natale siamo chiusi.\", \"DataInvio\": \"2026-11-30 09:00:00\"}"));
+            });
             await run.Login();
-            await Ui(() => Find<Button>(run.Detail(), b => b.Text.StartsWith("Messaggi")).SendClicked());
-            await Until(() => run.Top is MessagesPage && ((MessagesViewModel)run.Top.BindingContext).Items.Count == 1);
+            var button = await Ui(() => Find<Button>(run.Detail(), b => b.Text.StartsWith("Messaggi")));
+            await Until(() => button.Text == "Messaggi (3)", "three unread");
+            await Ui(() => button.SendClicked());
+            await Until(() => run.Top is MessagesPage && ((MessagesViewModel)run.Top.BindingContext).Items.Count == 2);
             var messages = await Ui(() => (MessagesViewModel)run.Top.BindingContext);
             await Ui(() =>
             {
@@ -33,7 +42,7 @@ namespace SimpleQuiz.Tests
                 write.Testo = "Posso spostare la guida a giovedì?";
                 Button(run.Top, "Invia").SendClicked();
             });
-            await Until(() => run.Top is MessagesPage && messages.Items.Count == 2, "the new conversation");
+            await Until(() => run.Top is MessagesPage && messages.Items.Count == 3, "the new conversation");
             await Ui(() =>
             {
                 Assert.Equal("Tu", messages.Items[0].Autore);
@@ -43,23 +52,32 @@ namespace SimpleQuiz.Tests
             await Until(() => messages.IdMessaggio == 1 && !messages.IsBusy, "the thread");
             await Ui(() =>
             {
-                Assert.Equal("Benvenuto in autoscuola, Mario! Per domande scrivici qui.", messages.Items.Single().Testo);
+                Assert.Equal(new[] { "La prima guida è lunedì.", "Benvenuto in autoscuola, Mario! Per domande scrivici qui." }, messages.Items.Select(m => m.Testo));
                 Button(run.Top, "Scrivi").SendClicked();
                 var reply = (NewMessageViewModel)run.Top.BindingContext;
                 Assert.False(reply.OggettoIsVisible);
                 reply.Testo = "Grazie!";
                 Button(run.Top, "Invia").SendClicked();
             });
-            await Until(() => run.Top is MessagesPage && messages.Items.Count == 2 && !messages.IsBusy, "the reply in the thread");
+            await Until(() => run.Top is MessagesPage && messages.Items.Count == 3 && !messages.IsBusy, "the reply in the thread");
             await Ui(() =>
             {
-                Assert.Equal(new[] { "Grazie!", "Benvenuto in autoscuola, Mario! Per domande scrivici qui." }, messages.Items.Select(m => m.Testo));
+                // The newest reply first, the thread's first message last.
+                Assert.Equal(new[] { "Grazie!", "La prima guida è lunedì.", "Benvenuto in autoscuola, Mario! Per domande scrivici qui." }, messages.Items.Select(m => m.Testo));
                 var back = Find<Controls.ImageButton>(run.Top);
                 ((TapGestureRecognizer)back.GestureRecognizers[0]).SendTapped(back);
             });
-            await Until(() => messages.IdMessaggio == 0 && messages.Items.Count == 2 && !messages.IsBusy, "back to the threads");
+            await Until(() => messages.IdMessaggio == 0 && messages.Items.Count == 3 && !messages.IsBusy, "back to the threads");
             await Ui(() => messages.ReloadItemsCommand.Execute(null));
-            await Until(() => !messages.IsBusy && messages.Items.Count == 2);
+            await Until(() => !messages.IsBusy && messages.Items.Count == 3);
+            await Ui(() =>
+            {
+                // The opened thread is read now, the other school thread is not.
+                Assert.Equal(new[] { true, true, false }, messages.Items.Select(m => m.Letto));
+                var back = Find<Controls.ImageButton>(run.Top);
+                ((TapGestureRecognizer)back.GestureRecognizers[0]).SendTapped(back);
+            });
+            await Until(() => run.Top is MainPage && button.Text == "Messaggi (1)", "one unread left");
         }
     }
 }
