@@ -77,8 +77,7 @@ namespace SimpleQuiz.Tests
             {
                 var list = Find<CollectionView>(Top);
                 var item = ((List<ViewModels.NewQuizViewModel.QuizOptions>)list.ItemsSource).SelectMany(g => g).Single(o => o.Item.Title == option);
-                var view = ItemView(list, item);
-                ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
+                Tap(ItemView(list, item));
             });
         }
 
@@ -204,6 +203,11 @@ namespace SimpleQuiz.Tests
         }
 
         public static Button Button(Element root, string text) => Find<Button>(root, b => b.Text == text);
+
+        /// <summary>
+        /// A tap on a view that takes taps through its gesture recognizer.
+        /// </summary>
+        public static void Tap(View view) => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
 
         /// <summary>
         /// The view that a renderer would make for an item of a CollectionView.

@@ -64,8 +64,7 @@ namespace SimpleQuiz.Tests
             {
                 // The newest reply first, the thread's first message last.
                 Assert.Equal(new[] { "Grazie!", "La prima guida è lunedì.", "Benvenuto in autoscuola, Mario! Per domande scrivici qui." }, messages.Items.Select(m => m.Testo));
-                var back = Find<Controls.ImageButton>(run.Top);
-                ((TapGestureRecognizer)back.GestureRecognizers[0]).SendTapped(back);
+                Tap(Find<Controls.ImageButton>(run.Top));
             });
             await Until(() => messages.IdMessaggio == 0 && messages.Items.Count == 3 && !messages.IsBusy, "back to the threads");
             await Ui(() => messages.ReloadItemsCommand.Execute(null));
@@ -74,8 +73,7 @@ namespace SimpleQuiz.Tests
             {
                 // The opened thread is read now, the other school thread is not.
                 Assert.Equal(new[] { true, true, false }, messages.Items.Select(m => m.Letto));
-                var back = Find<Controls.ImageButton>(run.Top);
-                ((TapGestureRecognizer)back.GestureRecognizers[0]).SendTapped(back);
+                Tap(Find<Controls.ImageButton>(run.Top));
             });
             await Until(() => run.Top is MainPage && button.Text == "Messaggi (1)", "one unread left");
         }

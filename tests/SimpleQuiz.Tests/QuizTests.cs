@@ -176,8 +176,7 @@ namespace SimpleQuiz.Tests
             await Ui(() =>
             {
                 sheet.Quesito = sheet.Quiz.quesiti.FindIndex(q => q.Figura != "");
-                var picture = Find<Controls.ImageButton>(QuizPage.Instance, b => b.Command == sheet.ImageClickedCommand);
-                ((TapGestureRecognizer)picture.GestureRecognizers[0]).SendTapped(picture);
+                Tap(Find<Controls.ImageButton>(QuizPage.Instance, b => b.Command == sheet.ImageClickedCommand));
                 var page = Assert.IsType<ImagePage>(run.Top);
                 Assert.Equal(sheet.QuesitoImage, ((FileImageSource)page.FindByName<Image>("image").Source).File);
                 page.Navigation.PopModalAsync();
@@ -253,8 +252,7 @@ namespace SimpleQuiz.Tests
                 Find<Button>(ItemView(page.FindByName<CollectionView>("quesitiView"), lesson.Quesiti[1])).SendClicked();
                 Assert.Equal("https://www.school-media.example/Audio/it/it_IT_102.mp3", Android.Media.MediaPlayer.LastStarted);
 
-                var image = page.FindByName<Controls.ImageButton>("imagePagina");
-                ((TapGestureRecognizer)image.GestureRecognizers[0]).SendTapped(image);
+                Tap(page.FindByName<Controls.ImageButton>("imagePagina"));
                 Assert.IsType<VideoPage>(run.Top);
                 Assert.Equal(Android.Content.PM.ScreenOrientation.Landscape, run.Activity.RequestedOrientation);
                 run.Top.Navigation.PopModalAsync();
