@@ -160,6 +160,11 @@ namespace Android.App
 
         public static bool IsMainThread => Thread.CurrentThread == thread;
 
+        /// <summary>
+        /// How many launches there have been: each runs in a new process on a device.
+        /// </summary>
+        internal static int Launches { get; private set; }
+
         public static void Start()
         {
             lock (queue)
@@ -227,6 +232,7 @@ namespace Android.App
             Start();
             return Run(() =>
             {
+                Launches++;
                 var activity = new T();
                 activity.PerformCreate(savedInstanceState);
                 return Task.FromResult(activity);

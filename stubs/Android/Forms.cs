@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms' Android platform (Forms.Init): it puts in place the platform
-// services that the shared code needs to run as on a phone: the main thread, timers, the app's
-// assemblies, named font sizes, and Application.Properties saved to a file.
+// services that the shared code needs to run as on a phone: the main thread, timers that end with
+// their launch's process, the app's assemblies, named font sizes, and Application.Properties saved
+// to a file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -149,14 +150,16 @@ namespace Xamarin.Forms
             }
 
             /// <summary>
-            /// Each tick runs on the main thread; the timer goes on while the callback gives true.
+            /// Each tick runs on the main thread; the timer goes on while the callback gives true
+            /// and no later launch has replaced the process that started it.
             /// </summary>
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
+                var launch = Host.Launches;
                 Timer timer = null;
                 timer = new Timer(_ => Host.Post(() =>
                 {
-                    if (callback())
+                    if (launch == Host.Launches && callback())
                         timer.Change(interval, Timeout.InfiniteTimeSpan);
                     else
                         timer.Dispose();
