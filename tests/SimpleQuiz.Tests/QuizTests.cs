@@ -33,7 +33,7 @@ namespace SimpleQuiz.Tests
                 await run.NewSheet(option);
                 if (wrong.Count == 0)
                 {
-                    await Until(() => run.Alerts.Contains("Quiz: Errore nel caricamento della scheda quiz"));
+                    await Until(() => run.Alerts.Contains("Quiz: Errore nel caricamento della scheda quiz") && run.Top is MainPage);
                     continue;
                 }
                 var sheet = await run.Sheet();
