@@ -105,7 +105,11 @@ namespace SimpleQuiz.Tests
                 menu.SelectedItem = ((MenuViewModel)menu.BindingContext).MenuItems.Single(m => m.Text == "Disconnetti");
             });
             await Until(() => run.Detail() is HomePage && Menu().Length == 1);
-            await Ui(() => Assert.False(Application.Current.Properties.ContainsKey("Username")));
+            await Ui(() =>
+            {
+                Assert.False(Application.Current.Properties.ContainsKey("Username"));
+                Assert.False(Services.AppManager.Instance.IsAuthenticated);
+            });
             run.Launch();
             await Ui(() => Assert.IsType<HomePage>(run.Detail()));
         }

@@ -202,6 +202,10 @@ namespace SimpleQuiz.Tests
                 Assert.True(summary.Quesiti[0].IsErrato);
                 Assert.True(summary.Quiz.QuizSchede_2010 > 0);
             });
+            // The saved sheet's countdown stops, long before its time could run out.
+            var scheda = SchedaPage.Instance;
+            var running = typeof(SchedaPage).GetField("timerIsRunning", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            await Until(() => !(bool)running.GetValue(scheda), "the countdown stopped by the save");
         }
 
         [Fact]

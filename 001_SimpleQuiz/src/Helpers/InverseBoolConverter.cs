@@ -4,8 +4,8 @@ using Xamarin.Forms;
 namespace SimpleQuiz.Helpers
 {
     /// <summary>
-    /// Convert needs a non-null bool, since anything else fails the cast. ConvertBack returns its
-    /// value unchanged.
+    /// Convert and ConvertBack need a non-null bool, since anything else fails the cast; both
+    /// invert it.
     /// </summary>
     public class InverseBoolConverter : IValueConverter
     {
@@ -16,7 +16,7 @@ namespace SimpleQuiz.Helpers
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return value;
+            return !(bool) value;
         }
     }
 }

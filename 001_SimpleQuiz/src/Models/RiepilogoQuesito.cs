@@ -47,7 +47,7 @@ namespace SimpleQuiz.Models
             // Example: "V" given and correct → "risposta_v_vera.png"; wrong →
             // "risposta_v_err.png"; not yet corrected → "risposta_v_selected.png". The unchosen
             // button gets the plain image.
-            if (Risposta.Equals("V", StringComparison.CurrentCultureIgnoreCase))
+            if ((Risposta ?? "").Equals("V", StringComparison.CurrentCultureIgnoreCase))
             {
                 ImageTrue = "risposta_v" + (!readOnly ? "_selected" : IsEsatto ? "_vera" : "_err") + ".png";
             }
@@ -56,7 +56,7 @@ namespace SimpleQuiz.Models
                 ImageTrue = "risposta_v.png";
             }
 
-            if (Risposta.Equals("F", StringComparison.CurrentCultureIgnoreCase))
+            if ((Risposta ?? "").Equals("F", StringComparison.CurrentCultureIgnoreCase))
             {
                 ImageFalse = "risposta_f" + (!readOnly ? "_selected" : IsEsatto ? "_vera" : "_err") + ".png";
             }

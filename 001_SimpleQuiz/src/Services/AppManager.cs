@@ -299,6 +299,9 @@ namespace SimpleQuiz.Services
             if (response.success)
             {                
                 OnDisconnected?.ForEach((callback) => { callback.Invoke(); });
+                // Cleared after the callbacks, so the HomePage they show does not sign in again
+                // with the credentials that are removed after this call.
+                this.allievo = null;
             }
 
             return response;

@@ -165,11 +165,10 @@ namespace SimpleQuiz.ViewModels
                 {
                     CultureInfo ci = new CultureInfo("it-IT");
                     Calendar cal = ci.Calendar;
-                    // Only the week numbers are compared, not the years, so the same week number
-                    // in a different year also shows a weekday.
+                    // The week number and the year must both match for the weekday to show.
                     int weekThis = cal.GetWeekOfYear(DateTime.Now, ci.DateTimeFormat.CalendarWeekRule, ci.DateTimeFormat.FirstDayOfWeek);
                     int weekPrevious = cal.GetWeekOfYear(messaggio.DataInvio, ci.DateTimeFormat.CalendarWeekRule, ci.DateTimeFormat.FirstDayOfWeek);
-                    if (weekThis == weekPrevious) dataInvio = messaggio.DataInvio.ToString("dddd");
+                    if (weekThis == weekPrevious && DateTime.Now.Year == messaggio.DataInvio.Year) dataInvio = messaggio.DataInvio.ToString("dddd");
                 }
                 Id = messaggio.Id;
                 IdMessaggio = messaggio.IdMessaggio;

@@ -42,7 +42,7 @@ namespace SimpleQuiz.ViewModels
                         {
                             if (sitem.IsSelected)
                             {
-                                selects.Add(sitem.Item.Id.ToString());
+                                selects.Add(sitem.Item.Id ?? "");
                             }
                         }
                     }
@@ -77,7 +77,7 @@ namespace SimpleQuiz.ViewModels
                             Description =
                                 "Compila una nuova scheda esame fac-simile di quella ministeriale",
                             Image = "id_card.png",
-                            Style = styleNormal,
+                            Style = styleNormal, StyleNormal = styleNormal, StyleSelected = styleSelected,
                             Clicked = new Action(()=> {
                                 // Each click uses the null-conditional call, so an action the page
                                 // never set does nothing instead of throwing.
@@ -88,7 +88,7 @@ namespace SimpleQuiz.ViewModels
                             Title = "Ripasso errori",
                             Description = "Compila una nuova scheda con i quesiti che sbagli più spesso",
                             Image = "data_error.png",
-                            Style = styleNormal,
+                            Style = styleNormal, StyleNormal = styleNormal, StyleSelected = styleSelected,
                             Clicked = new Action(()=> {
                                 OnRipassoErrori?.Invoke();
                             })
@@ -97,7 +97,7 @@ namespace SimpleQuiz.ViewModels
                             Title = "Quiz difficili",
                             Description = "Compila una nuova scheda con i quesiti più difficili",
                             Image = "data_warning.png",
-                            Style = styleNormal,
+                            Style = styleNormal, StyleNormal = styleNormal, StyleSelected = styleSelected,
                             Clicked = new Action(()=> {
                                 OnQuizDifficili?.Invoke();
                             })
@@ -107,7 +107,7 @@ namespace SimpleQuiz.ViewModels
                             Description =
                                 "Compila una nuova scheda selezionando gli argomenti da trattare",
                             Image = "id_card.png",
-                            Style = styleNormal,
+                            Style = styleNormal, StyleNormal = styleNormal, StyleSelected = styleSelected,
                             Clicked = new Action(()=> {
                                 OnArgomentoSelezionato?.Invoke();
                             })
@@ -117,7 +117,7 @@ namespace SimpleQuiz.ViewModels
                             Description =
                                 "Compila una nuova scheda completando gli argomenti da trattare",
                             Image = "id_card.png",
-                            Style = styleNormal,
+                            Style = styleNormal, StyleNormal = styleNormal, StyleSelected = styleSelected,
                             Clicked = new Action(()=> {
                                 OnCompletaArgomentoSelezionato?.Invoke();
                             })
@@ -169,8 +169,7 @@ namespace SimpleQuiz.ViewModels
                 }
             }
             /// <summary>
-            /// Switches between the two stored styles. If StyleSelected or StyleNormal was never
-            /// set, the card gets a null style.
+            /// Switches between the two stored styles, which NewQuizViewModel gives every card.
             /// </summary>
             public void IsSelected(bool isSelected)
             {

@@ -231,11 +231,9 @@ namespace SimpleQuiz.ViewModels
 
         public QuizViewModel(Quiz quiz)
         {
-            Quiz = quiz;
-            // Quiz is assigned before ButtonsQuesiti exists, so the first RefreshButtonsQuesiti
-            // builds its own list. This assignment then replaces it with an empty one, and the
-            // buttons are rebuilt on the next question change.
+            // ButtonsQuesiti starts empty, so assigning Quiz builds the buttons of its questions.
             ButtonsQuesiti = new List<ButtonQuesito>();
+            Quiz = quiz;
             MovePreviousCommand = new Command(() =>
             {
                 if (IsBusy)
@@ -366,10 +364,11 @@ namespace SimpleQuiz.ViewModels
                         quesiti.Add(string.Format("Domanda {0} di {1}", ++indice, count));
                     }
                 }
-                // Setting -1 before the new labels makes sure the later change to 0 always counts
-                // as a change, so the first question is shown even if the old quiz was also on 0.
-                Quesito = -1;
+                // The new labels come first, so the buttons are rebuilt to their count before any
+                // is restyled. Setting -1 makes sure the later change to 0 always counts as a
+                // change, so the first question is shown even if the old quiz was also on 0.
                 Quesiti = quesiti;
+                Quesito = -1;
                 if (quesiti.Count > 0)
                 {
                     Quesito = 0;
@@ -481,9 +480,9 @@ namespace SimpleQuiz.ViewModels
         private void RefreshButtonsQuesiti()
         {
 
-            // Once the buttons exist they are only restyled and never rebuilt. A quiz with a
-            // different number of questions would keep the old buttons.
-            if (ButtonsQuesiti?.Count > 0)
+            // Buttons are only restyled while there is one for each question label; a quiz with
+            // a different number of questions gets new ones.
+            if (ButtonsQuesiti?.Count > 0 && ButtonsQuesiti.Count == Quesiti?.Count)
             {
                 foreach (ButtonQuesito bttn in ButtonsQuesiti)
                 {

@@ -215,8 +215,9 @@ namespace SimpleQuiz.ViewModels
             }
             SummaryEsatte = esatte;
             SummaryErrate = errate;
-            // The mm:ss format drops hours, so 3700 seconds is shown as 01:40.
-            SummaryTempo = String.Format("Tempo impiegato: {0}", new TimeSpan(0,0,Quiz.tempo).ToString(@"mm\:ss"));
+            // mm:ss under an hour; from an hour on the hours are shown too, so 3700 seconds is
+            // 1:01:40.
+            SummaryTempo = String.Format("Tempo impiegato: {0}", new TimeSpan(0,0,Quiz.tempo).ToString(Quiz.tempo < 3600 ? @"mm\:ss" : @"h\:mm\:ss"));
             // A sheet passes when the errors are at most maxErrori, so with maxErrori 3, three
             // errors still pass.
             var promosso = SummaryErrate <= Quiz.maxErrori;

@@ -81,8 +81,10 @@ namespace SimpleQuiz.ViewModels
 
             LoadItemsCommand = new Command(async () =>
             {
-                // Unlike the other screens, this command does not check IsBusy first, so
-                // overlapping loads can both run.
+                // As on the other screens, a load that is still running makes a new one do nothing.
+                if (IsBusy)
+                    return;
+
                 IsBusy = true;
                 var statistics = await AppManager.Instance.CaricaStatistiche();
                 // A null result is replaced with an empty Statistiche, so UpdateStatistics never

@@ -117,6 +117,8 @@ namespace SimpleQuiz.Views
 
         public void ReturnBack()
         {
+            // The sheet is closed, so its countdown stops.
+            cancelTimer = true;
             Navigation.PopModalAsync(false);
         }
 
@@ -154,9 +156,9 @@ namespace SimpleQuiz.Views
                     viewModel.Tempo = GetTempoText();
                 });
 
-                // The countdown runs only while the quiz is editable and QuizSchede_2010 is below
-                // 1.
-                bool keepTicking = viewModel.Quiz != null && !viewModel.Quiz.IsReadOnly && viewModel.Quiz.QuizSchede_2010 < 1;
+                // The countdown runs only while the quiz is editable, QuizSchede_2010 is below 1
+                // and QuizPage still shows it: a save loads the saved copy in a new view model.
+                bool keepTicking = viewModel.Quiz != null && !viewModel.Quiz.IsReadOnly && viewModel.Quiz.QuizSchede_2010 < 1 && QuizPage.Instance.BindingContext == viewModel;
                 // Elapsed is advanced on the main thread, so this check may read a value one tick
                 // behind the display.
                 if (keepTicking && elapsed >= viewModel.Quiz.tempoConcesso)
@@ -176,7 +178,7 @@ namespace SimpleQuiz.Views
                     TimeSpan tempo;
                     if (viewModel.Quiz.IsReadOnly)
                     {
-                        tempo = new TimeSpan(0, viewModel.Quiz.tempoConcesso, 0);
+                        tempo = new TimeSpan(0, 0, viewModel.Quiz.tempoConcesso);
                     }
                     else
                     {
