@@ -90,6 +90,12 @@ namespace Android.Media
         /// </summary>
         public static string LastStarted { get; private set; }
 
+        /// <summary>
+        /// The players created and not yet released, whose native resources a device still holds;
+        /// for the tests to read.
+        /// </summary>
+        public static int Unreleased { get; private set; }
+
         private MediaPlayer(Net.Uri uri)
         {
             this.uri = uri;
@@ -97,6 +103,7 @@ namespace Android.Media
 
         public static MediaPlayer Create(Context context, Net.Uri uri)
         {
+            Unreleased++;
             return new MediaPlayer(uri);
         }
 
@@ -108,6 +115,11 @@ namespace Android.Media
 
         public void Stop()
         {
+        }
+
+        public void Release()
+        {
+            Unreleased--;
         }
     }
 }

@@ -163,6 +163,10 @@ namespace SimpleQuiz.Tests
                 sheet.Quesito = sheet.Quiz.quesiti.FindIndex(q => q.FAudio != "");
                 Button(QuizPage.Instance, "ASCOLTA").SendClicked();
                 Assert.Equal($"https://www.school-media.example/Audio/it/it_IT_{sheet.Quiz.quesiti[sheet.Quesito].FAudio}.mp3", Android.Media.MediaPlayer.LastStarted);
+                // Playing again releases the player of the sound before.
+                var players = Android.Media.MediaPlayer.Unreleased;
+                Button(QuizPage.Instance, "ASCOLTA").SendClicked();
+                Assert.Equal(players, Android.Media.MediaPlayer.Unreleased);
             });
         }
 

@@ -16,8 +16,9 @@ namespace SimpleQuiz.Droid.Services
         {
             try
             {
-                // The previous clip is stopped before a new player replaces the field.
-                if (_player != null) _player.Stop();
+                // The previous clip is stopped and its player released before a new player
+                // replaces the field.
+                if (_player != null) { _player.Stop(); _player.Release(); }
                 var uri = Android.Net.Uri.Parse(url);
 
                 // Any failure in parsing, creating or starting is caught, and false is returned.
